@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class ECCameraShakeCaller : MonoBehaviour
+{
+	public float ProjectileShakeDuration = 0.08f;
+	public float ProjectileShakeAmount = 0.1f;
+
+	void Start ()
+	{
+		// Overwrites the shared static shake values once, when this object starts.
+		ECCameraShake.shakeDuration = ProjectileShakeDuration;
+		ECCameraShake.shakeAmount = ProjectileShakeAmount;
+	}
+	
+	void Update ()
+	{
+	
+
+	}
+}
