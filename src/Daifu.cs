@@ -183,7 +183,7 @@ public class Daifu : SpawnBase
         BodyBone.transform.up = Myangle;
 
         Vector2 bodydis = Vector2.right * FaceDirection;//X轴向量
-        NoMouseangle = Vector2.Angle(bodydis, Myangle);
+        NoMouseangle = Vector2.Angle(bodydis, -Myangle);
     }
     float NoMouseangle;
 

@@ -154,7 +154,7 @@ public class GameCenter : MonoBehaviour
         int combo = int.Parse(UI_MaxCombo.text);
         int max = combo > HistoryCombo ? combo : HistoryCombo;
 
-        int Historytime = PlayerPrefs.GetInt(string.Format("Leve{0}_MaxTime", DataSave.Player.MaxLevel - 1), 10000000);
+        float Historytime = PlayerPrefs.GetFloat(string.Format("Leve{0}_MaxTime", DataSave.Player.MaxLevel - 1), 10000000);
         float time = float.Parse(UI_CompleteTime.text);
         float maxtime = time < Historytime ? time : Historytime;
         DataSave.SaveScore(DataSave.Player.MaxLevel - 1, max, maxtime);
@@ -281,7 +281,7 @@ public class GameCenter : MonoBehaviour
         obj.transform.rotation = rotation;
         return obj;
     }
-    public void PutObject(GameObject go, float t)
+    public void PutObject(GameObject go, float t = 0)
     {
         if (!pool.ContainsKey(go.name))
         {

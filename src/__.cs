@@ -77,7 +77,7 @@ public class 道具 : MonoBehaviour
 
         Showtext.transform.DOMoveY(this.transform.position.y + 4, 3);
         GameCenter.instance.PutObject(Showtext, 4);
-        transform.GetChild((int)(道具类型)).gameObject.SetActive(false);
+        transform.GetChild((int)道具类型 - 1).gameObject.SetActive(false);
 
         act();
         // Stopping this sound group first keeps repeated pickups from stacking copies.
