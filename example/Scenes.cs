@@ -229,7 +229,9 @@ public static class Scenes
                 go.AddComponent<SpriteRenderer>();
                 go.AddComponent<SpriteSkin>();
                 go.AddComponent<HingeJoint2D>().anchor = new Vector2(0, h / 2);
-                go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+                var rigidbody = go.AddComponent<Rigidbody2D>();
+                rigidbody.bodyType = RigidbodyType2D.Kinematic;
+                rigidbody.mass = 10;
                 var health = go.AddComponent<Health>();
                 Set(health, "maxhealth", hp);
                 health.GetAttackSound = "打中僵尸";

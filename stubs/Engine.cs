@@ -95,7 +95,7 @@ namespace UnityEngine
                     foreach (var line in File.Exists(FilePath) ? File.ReadAllLines(FilePath) : new string[0])
                     {
                         var part = line.Split('\t');
-                        values[part[0]] = part[1] == "int" ? int.Parse(part[2]) : float.Parse(part[2], CultureInfo.InvariantCulture);
+                        values[part[0]] = part[1] == "int" ? (object)int.Parse(part[2]) : float.Parse(part[2], CultureInfo.InvariantCulture);
                     }
                 }
                 return values;
