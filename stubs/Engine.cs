@@ -16,7 +16,7 @@ namespace UnityEngine
         public static float time, deltaTime, timeScale = 1;
     }
 
-    public enum KeyCode { None, Space, A, D, J, R, LeftShift, LeftArrow, RightArrow, Mouse0, Mouse1 }
+    public enum KeyCode { Space, A, D, J, R, LeftShift, LeftArrow, RightArrow, Mouse0, Mouse1 }
 
     /// <summary>The host holds keys and moves the mouse (screen pixels); Down and Up are the change since the last frame.</summary>
     public static class Input
@@ -51,7 +51,7 @@ namespace UnityEngine
         public static void Quit() => quitting?.Invoke();
     }
 
-    public enum CursorLockMode { None, Locked }
+    public enum CursorLockMode { Locked }
 
     public static class Cursor
     {

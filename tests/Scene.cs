@@ -16,6 +16,7 @@ public abstract class Scene : IDisposable
     protected Scene()
     {
         Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", prefs);
+        EngineHost.Reset();
         DataSave.Player = default;
         ECCameraShake.shakeDuration = 0;
         ECCameraShake.shakeAmount = 0.7f;
@@ -30,7 +31,7 @@ public abstract class Scene : IDisposable
 
     public void Dispose()
     {
-        Assert.Empty(EngineHost.Errors);
         File.Delete(prefs);
+        Assert.Empty(EngineHost.Errors);
     }
 }
