@@ -23,7 +23,7 @@ public static class Host
         EngineHost.Reset();
         Clips.Reset();
         Quit = false;
-        UnityEngine.Random.InitState(11);
+        UnityEngine.Random.InitState(6);
         Application.quitting += () => Quit = true;
         SceneManager.sceneLoaded += Scenes.Build;
         SceneManager.LoadScene(scene);

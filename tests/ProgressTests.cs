@@ -20,12 +20,11 @@ public class ProgressTests : Scene
 
     static void Kill(string z) => One<Zombie>(z).AllBodies[0].GetComponent<Health>().Dodelta(-100);
 
+    /// <summary>A run before this one reached Level_2.</summary>
     static void Menu()
     {
-        Load("Menu");
         PlayerPrefs.SetInt("MaxLevel", 2);
-        SceneManager.LoadScene("Menu");
-        Wait(1);
+        Load("Menu");
     }
 
     [Fact]
