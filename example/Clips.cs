@@ -41,7 +41,6 @@ public static class Clips
                     gun.SetNowBulletCount(0);
                     gun.SetReloading(false);
                 }
-                Ended(animator, 0, "Shoot", 0.3f);
             }
             if (zombie != null)
             {
