@@ -119,6 +119,11 @@ public class Bullet : MonoBehaviour
 
     public void HitAim(RaycastHit2D aim)
     {
+        //穿过中的目标不再重复受击
+        if (aim.collider.gameObject == preaim)
+        {
+            return;
+        }
         float colideThroughProbability = 0;
         //只有目标有limbs时候有效
         if (aim.collider.GetComponent<limbs>())

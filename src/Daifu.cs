@@ -132,7 +132,7 @@ public class Daifu : SpawnBase
     private void MyUpdate()
     {
         input_horizontal = Input.GetAxis("Horizontal");
-        Input_Direction= (int)Mathf.Sign(input_horizontal);
+        Input_Direction= input_horizontal == 0 ? FaceDirection : (int)Mathf.Sign(input_horizontal);
         if (CanControl)
         {
             Move();
@@ -213,7 +213,8 @@ public class Daifu : SpawnBase
         if (!Stop)
         {
             transform.Translate(input_horizontal * Time.deltaTime * NowMoveSpeed, 0, 0);
-            Moving=true;
+            //墙壁挡住按住的方向时不算移动
+            Moving = input_horizontal != 0 || Input.GetAxis("Horizontal") == 0;
             Myanimator.SetFloat("Move", input_horizontal);
         }
     }

@@ -55,7 +55,7 @@ public class GameCenter : MonoBehaviour
         if (MyUpdate != null && MyUpdate.GetInvocationList().Length > 0) { MyUpdate.Invoke(); }
         SetObjShowAndHide();
         if (MomentKill > 0 && Time.time >= MomentKillTimeReduceCD)
-        { momentkill = Mathf.Clamp(momentkill - 1, 0, 100); }
+        { momentkill = Mathf.Clamp(momentkill - 1, 0, 100); MomentKillTimeReduceCD = Time.time + 0.5f; }
         if (Time.time >= lagoktime)
         {
             lagstop = true;
@@ -143,21 +143,21 @@ public class GameCenter : MonoBehaviour
         GameCompleteUI.gameObject.SetActive(true);
 
         var level = SceneManager.GetActiveScene().name.Split("_");
-        DataSave.Player.MaxLevel = int.Parse(level[1]) + 1;
+        DataSave.Player.MaxLevel = Mathf.Max(DataSave.Player.MaxLevel, int.Parse(level[1]) + 1);
         DataSave.Player.GunDamage = GameCenter.instance.Player.HandGun.Damage;
         DataSave.Player.BulletCount = GameCenter.instance.Player.HandGun.BulletCount;
         DataSave.Player.ShootCD = GameCenter.instance.Player.AttackCD;
         DataSave.Player.BulletThrough = GameCenter.instance.Player.HandGun.BulletThrough;
         DataSave.Player.MeleeDamage = GameCenter.instance.Player.HandGun.AdditiveMeleeDamage;
         DataSave.SaveData();
-        int HistoryCombo = PlayerPrefs.GetInt(string.Format("Leve{0}_MaxCombo", DataSave.Player.MaxLevel - 1), 0);
+        int HistoryCombo = PlayerPrefs.GetInt(string.Format("Leve{0}_MaxCombo", int.Parse(level[1])), 0);
         int combo = int.Parse(UI_MaxCombo.text);
         int max = combo > HistoryCombo ? combo : HistoryCombo;
 
-        float Historytime = PlayerPrefs.GetFloat(string.Format("Leve{0}_MaxTime", DataSave.Player.MaxLevel - 1), 10000000);
+        float Historytime = PlayerPrefs.GetFloat(string.Format("Leve{0}_MaxTime", int.Parse(level[1])), 10000000);
         float time = float.Parse(UI_CompleteTime.text);
         float maxtime = time < Historytime ? time : Historytime;
-        DataSave.SaveScore(DataSave.Player.MaxLevel - 1, max, maxtime);
+        DataSave.SaveScore(int.Parse(level[1]), max, maxtime);
         DataSave.SaveLevel();
         UI_MaxComboHistory.text = $"{max}";
         UI_CompleteTimeHistory.text = $"{maxtime}";

@@ -124,10 +124,11 @@ if (GameCenter.instance.Player.IsSky&&GameCenter.instance.Player.SkyShootForceTi
             case (BulletType.直线):
                 action = delegate
                 {
+                    shootdirection = (ShootPos.position - HandHoldPos.position).normalized;
                     GameObject s = GameCenter.instance.GetObject(Bullet, ShootPos.transform.position, ShootPos.transform.rotation);
 
                     s.GetComponent<Bullet>().
-                        Init((ShootPos.position - HandHoldPos.position).normalized,100,Damage,AttackStrenth);
+                        Init(shootdirection,100,Damage,AttackStrenth);
                     GameCenter.instance.PutObject(s, 3);
                 };
                 break;

@@ -63,6 +63,7 @@ public class Health : MonoBehaviour
     private void OnEnable()
     {
         currenthealth = maxhealth;
+        isdie = false;
     }
 
     [Header("回调函数")]

@@ -29,11 +29,14 @@ public class NormalAnimation : SpawnBase
         StartCoroutine(PlayAnimation());
     }
 
+    private bool firstenable = true;
     private void OnEnable()
     {
         // Running Awake again restarts playback whenever the object is re-enabled, for example
-        // after the SetActive(false) at the end.
-        Awake();
+        // after the SetActive(false) at the end. The first enable follows Awake, which has played.
+        if (!firstenable)
+            Awake();
+        firstenable = false;
     }
 
     public UnityEvent OverAction;

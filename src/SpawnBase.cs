@@ -89,8 +89,8 @@ public class SpawnBase : MonoBehaviour
             shadowhit = MyTools.CreateOffsetRaycast2D(transform.position, Vector2.up * 5.0f, Vector2.down, 20, 8, -16776961, 16711935);
             if (shadow == null)
             {
-                // The shadow is taken from GameCenter once and then reused. Only shadowsize.x sets
-                // its uniform scale.
+                // The shadow is taken from GameCenter once per enable and then reused. Only
+                // shadowsize.x sets its uniform scale.
                 shadow = GameCenter.instance.GetObject("Shadow", transform.position).transform;
                 shadow.transform.localScale = Vector3.one;
                 shadow.transform.localScale *= shadowsize.x;
@@ -155,6 +155,9 @@ public class SpawnBase : MonoBehaviour
         // Hands the shadow back to GameCenter, skipping this when GameCenter.instance no longer
         // exists.
         if (shadow && GameCenter.instance)
+        {
             GameCenter.instance.PutObject(shadow.gameObject);
+            shadow = null;
+        }
     }
 }

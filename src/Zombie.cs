@@ -145,7 +145,7 @@ public class Zombie : SpawnBase
 repel.Kill();
 
         }
-        transform.DOMoveX(transform.position.x+Mathf.Sign(transform.localScale.x)*force, 0.3f);
+        repel = transform.DOMoveX(transform.position.x+Mathf.Sign(transform.localScale.x)*force, 0.3f);
     }
 
     float nowDistance_x;
@@ -260,8 +260,10 @@ get[0].GetComponent<Health>().Dodelta(EatDamage);
                     {
                         each.GetComponent<SpriteRenderer>().color = Color.red;
                     }
-
-                    each.Skin.enabled = false;
+                    else
+                    {
+                        each.Skin.enabled = false;
+                    }
 
                     body.Getrigidbody2d().bodyType = RigidbodyType2D.Dynamic;
                     body.Getrigidbody2d().constraints = RigidbodyConstraints2D.None;

@@ -69,9 +69,9 @@ public class limbs : SpawnBase
     /// </summary>
     private void Awake()
     {
-        if (Skin==null)
+        if (Myhealth==null)
         {
-        Skin = GetComponent<SpriteSkin>();
+        if (Skin==null) Skin = GetComponent<SpriteSkin>();
         Myrigidbody2d = GetComponent<Rigidbody2D>();
         MyHinge2d = GetComponent<HingeJoint2D>();
         Myhealth=GetComponent<Health>();
@@ -160,7 +160,8 @@ if (Myhealth.CurrentHealth > 0&&Random.Range(0f,1f)<0.7f)
     {
         gameObject.layer = 10;
         transform.parent = null;
-        Skin.enabled = false;
+        if (Skin != null)
+            Skin.enabled = false;
         IsShodow = true;
         if (MyHinge2d)
         {
@@ -259,7 +260,8 @@ DisconnectLimbs(each.ChildLinkBodies);
                 {
                     each.Awake();
                 }
-                each.Skin.enabled = false;
+                if (each.Skin != null)
+                    each.Skin.enabled = false;
                 each.IsShodow = true;
                                 each.Myrigidbody2d.bodyType = RigidbodyType2D.Dynamic;
                             each.Myrigidbody2d.constraints = RigidbodyConstraints2D.None;

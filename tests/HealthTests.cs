@@ -3,7 +3,7 @@ using Xunit;
 public class HealthTests : Scene
 {
     [Fact]
-    public void DamageDownToZeroOverTwoFramesFiresOnDieOnce()
+    public void DamageDownToZeroOverTwoFramesFiresOnDieOnceUntilReenabled()
     {
         Load("Level_1");
         var health = One<Health>("Head");
@@ -15,5 +15,9 @@ public class HealthTests : Scene
         health.Dodelta(-20);
         Assert.Equal(1, died);
         Assert.True(health.Die());
+        health.gameObject.SetActive(false);
+        health.gameObject.SetActive(true);
+        health.Dodelta(-30);
+        Assert.Equal(2, died);
     }
 }

@@ -50,6 +50,10 @@ public class PlayerTests : Scene
         Assert.True(Player.transform.localScale.x < 0);
         Play("wait 200");
         Assert.Equal(-8.6, P.x, 1);
+        var bg = One<BackGround>().transform.position;
+        Play("hold A LeftShift", "wait 16");
+        Assert.Equal(-8.6, P.x, 1);
+        Assert.Equal(bg, One<BackGround>().transform.position);
     }
 
     [Fact]
@@ -92,6 +96,8 @@ public class PlayerTests : Scene
         Assert.Equal(9, Player.Move_Speed);
         Play("hold", "wait 1");
         Assert.Equal(6, Player.Move_Speed);
+        Go("mouse 220 420", "wait 2", "hold LeftShift", "wait 16");
+        Assert.InRange(P.x, -5.5, -5);
     }
 
     [Fact]

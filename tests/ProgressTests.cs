@@ -59,7 +59,7 @@ public class ProgressTests : Scene
         Assert.Equal(0.2f, Time.timeScale);
         Wait(60);
         Assert.Equal(1, Time.timeScale);
-        Assert.Equal(0, C.MomentKill);
+        Assert.Equal(1, C.MomentKill);
     }
 
     [Fact]
@@ -84,8 +84,10 @@ public class ProgressTests : Scene
         }
         Assert.InRange(Time.time - t, 0.5f, 0.52f);
         Assert.Equal(2, C.MomentKill);
+        Wait(28);
+        Assert.Equal(2, C.MomentKill);
         Wait(3);
-        Assert.Equal(0, C.MomentKill);
+        Assert.Equal(1, C.MomentKill);
         C.StatisticsScore();
         Assert.Equal("8", C.UI_MaxCombo.text);
     }
@@ -141,6 +143,7 @@ public class ProgressTests : Scene
     [Fact]
     public void WorseRunKeepsBest()
     {
+        PlayerPrefs.SetInt("MaxLevel", 3);
         Load("Level_1");
         C.MomentKill = 3;
         Exit();
@@ -153,6 +156,7 @@ public class ProgressTests : Scene
         Assert.Equal(t, C.UI_CompleteTimeHistory.text);
         Assert.Equal(float.Parse(t), PlayerPrefs.GetFloat("Leve1_MaxTime"));
         Assert.Equal(3, PlayerPrefs.GetInt("Leve1_MaxCombo"));
+        Assert.Equal(3, PlayerPrefs.GetInt("MaxLevel"));
     }
 
     [Fact]

@@ -64,12 +64,16 @@ public class WorldTests : Scene
     {
         Load("Level_1");
         var z = Z();
+        var copy = UnityEngine.Object.Instantiate(z.gameObject).GetComponent<Zombie>();
+        z.AllBodies[0].Skin = null;
         H("Head").Dodelta(-30);
         Assert.True(z.Die());
         Assert.Equal(1, GameCenter.instance.MomentKill);
         Assert.All(z.AllBodies, l => Assert.True(l.transform.parent == null && l.Getrigidbody2d().bodyType == RigidbodyType2D.Dynamic));
         Wait(1);
         Assert.False(z.gameObject.activeSelf);
+        copy.AllBodies[0].GetComponent<Health>().Dodelta(-30);
+        Assert.True(copy.Die());
     }
 
     [Fact]
@@ -83,6 +87,7 @@ public class WorldTests : Scene
         z.WalkSpeed = 2;
         H("Foot2").Dodelta(-20);
         Assert.Equal((1, 2f, false), (a.stateEntries[0], z.WalkSpeed, z.Die()));
+        One<limbs>("Head").Skin = null;
         H("Body").Dodelta(-60);
         Assert.True(z.Die() && One<limbs>("Head").IsShodow);
         H("Head").Dodelta(-30);
@@ -223,6 +228,11 @@ public class WorldTests : Scene
         Z().NoActive = true;
         Wait(2);
         Assert.Single(On("Shadow"));
+        Z().NoActive = false;
+        Wait(2);
+        var taken = Enumerable.Range(0, 3).Select(_ => GameCenter.instance.GetObject("Shadow", new Vector3(-30, 0))).ToArray();
+        Wait(1);
+        Assert.All(taken, s => Assert.Equal(-30, s.transform.position.x));
     }
 
     [Fact]
@@ -270,6 +280,11 @@ public class WorldTests : Scene
         Wait(10);
         Assert.True(a.PlayOver);
         Assert.Same(a.Animation[3], r.sprite);
+        var b = UnityEngine.Object.Instantiate(GameCenter.instance.AllPrefabs["Spark"]).GetComponent<NormalAnimation>();
+        int n = 0;
+        b.PlayingAction.AddListener(() => n++);
+        Wait(13);
+        Assert.Equal(3, n);
     }
 
     [Fact]
