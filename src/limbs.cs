@@ -161,7 +161,9 @@ if (Myhealth.CurrentHealth > 0&&Random.Range(0f,1f)<0.7f)
         gameObject.layer = 10;
         transform.parent = null;
         if (Skin != null)
+        {
             Skin.enabled = false;
+        }
         IsShodow = true;
         if (MyHinge2d)
         {
@@ -261,7 +263,9 @@ DisconnectLimbs(each.ChildLinkBodies);
                     each.Awake();
                 }
                 if (each.Skin != null)
+                {
                     each.Skin.enabled = false;
+                }
                 each.IsShodow = true;
                                 each.Myrigidbody2d.bodyType = RigidbodyType2D.Dynamic;
                             each.Myrigidbody2d.constraints = RigidbodyConstraints2D.None;
