@@ -162,15 +162,15 @@ float nowDistance_y;
         {
             EatPlayer();
             //判断和角色的距离
-var nowdistthance=GameCenter.instance.Player.transform.position.x - transform.position.x;
-            if (isAttacking == false && MyTools.GetAbs(nowdistthance) > 2)
+var nowdistance=GameCenter.instance.Player.transform.position.x - transform.position.x;
+            if (isAttacking == false && MyTools.GetAbs(nowdistance) > 2)
             {
                 			
 
-				WalkDirection =  -(int)Mathf.Sign(nowdistthance);
+				WalkDirection =  -(int)Mathf.Sign(nowdistance);
 				transform.localScale = new Vector3(WalkDirection * MyTools.GetAbs(transform.localScale.x),
 					transform.localScale.y, transform.localScale.z);
-				float usespeed = 1 - Mathf.Clamp(MyTools.GetAbs(GameCenter.instance.Player.transform.position.x - transform.position.x) / 25, 0f, 1);
+				float usespeed = 1 - Mathf.Clamp(MyTools.GetAbs(nowdistance) / 25, 0f, 1);
 				if (UseSpeed != 0)
 				{
 					usespeed = UseSpeed;

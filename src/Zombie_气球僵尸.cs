@@ -48,7 +48,7 @@ public class Zombie_气球僵尸 : MonoBehaviour
             }
             if (GameCenter.instance &&Myself.isAttacking==false&& MyTools.GetAbs(Vector2.Distance(GameCenter.instance.Player.transform.position,transform.position))>2)
             {
-                int js = -(int)Mathf.Sign(GameCenter.instance.Player.transform.position.x - transform.position.x);
+                int scaledirection = -(int)Mathf.Sign(GameCenter.instance.Player.transform.position.x - transform.position.x);
 
 
 
@@ -61,7 +61,7 @@ public class Zombie_气球僵尸 : MonoBehaviour
                 }
                 
 
-                transform.localScale = new Vector3(js * MyTools.GetAbs(transform.localScale.x),
+                transform.localScale = new Vector3(scaledirection * MyTools.GetAbs(transform.localScale.x),
                     transform.localScale.y, transform.localScale.z);
                 transform.Translate(Time.deltaTime * 5 * WalkDirection);
             }
