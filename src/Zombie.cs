@@ -248,8 +248,6 @@ get[0].GetComponent<Health>().Dodelta(EatDamage);
                 if (each.gameObject.activeSelf)
                 {
 
-                    var body = each.GetComponent<limbs>();
-
                     each.gameObject.layer = 10;
                     if (each == null)
                     {
@@ -265,10 +263,10 @@ get[0].GetComponent<Health>().Dodelta(EatDamage);
                         each.Skin.enabled = false;
                     }
 
-                    body.Getrigidbody2d().bodyType = RigidbodyType2D.Dynamic;
-                    body.Getrigidbody2d().constraints = RigidbodyConstraints2D.None;
+                    each.Getrigidbody2d().bodyType = RigidbodyType2D.Dynamic;
+                    each.Getrigidbody2d().constraints = RigidbodyConstraints2D.None;
 
-                    body.Getrigidbody2d().AddForce(direction);
+                    each.Getrigidbody2d().AddForce(direction);
 
                     each.transform.parent = null;
                     foreach (var v in each.AllChild)

@@ -132,7 +132,7 @@ public class limbs : SpawnBase
                 if (Myhealth.CurrentHealth > 0)
                 {
                     GameObject s = GameCenter.instance.GetObject(GetHitFxs[Random.Range(0, GetHitFxs.Count)],
-        (Vector3) Myhealth.EndHitPoint, Quaternion.Euler(0, 0,
+        Myhealth.EndHitPoint, Quaternion.Euler(0, 0,
             -Vector2.Angle(Vector2.right, Myhealth.EndHitDirection.normalized)));
                     GameCenter.instance.PutObject(s, 2);
                 }
@@ -140,7 +140,7 @@ public class limbs : SpawnBase
             else if (Myhealth.hittype == HitType.Melee)
             {
                 GameObject s = GameCenter.instance.GetObject(GetHitMeleeFxs[Random.Range(0, GetHitMeleeFxs.Count)],
-(Vector3)Myhealth.EndHitPoint, Quaternion.Euler(0, 0,
+Myhealth.EndHitPoint, Quaternion.Euler(0, 0,
     -Vector2.Angle(Vector2.right, Myhealth.EndHitDirection.normalized)));
                 Vector3 beforescale = s.transform.localScale;
 if (Myhealth.CurrentHealth > 0&&Random.Range(0f,1f)<0.7f)
