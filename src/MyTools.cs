@@ -28,14 +28,6 @@ public static class MyTools
     }
 
     /// <summary>
-    /// 带调试颜色的射线，颜色为ARGB整数
-    /// </summary>
-    public static RaycastHit2D CreateOffsetRaycast2D(Vector2 position, Vector2 offset, Vector2 direction, float distance, int layerMask, int hitColor, int missColor)
-    {
-        return CreateOffsetRaycast2D(position, offset, direction, distance, layerMask);
-    }
-
-    /// <summary>
     /// 绝对值
     /// </summary>
     public static float GetAbs(float value)

@@ -86,7 +86,7 @@ public class SpawnBase : MonoBehaviour
         if (!closeshadow)
         {
 
-            shadowhit = MyTools.CreateOffsetRaycast2D(transform.position, Vector2.up * 5.0f, Vector2.down, 20, 8, -16776961, 16711935);
+            shadowhit = MyTools.CreateOffsetRaycast2D(transform.position, Vector2.up * 5.0f, Vector2.down, 20, 8, Color.blue, Color.magenta);
             if (shadow == null)
             {
                 // The shadow is taken from GameCenter once per enable and then reused. Only
