@@ -71,7 +71,10 @@ public class limbs : SpawnBase
     {
         if (Myhealth==null)
         {
-        if (Skin==null) Skin = GetComponent<SpriteSkin>();
+        if (Skin==null)
+        {
+            Skin = GetComponent<SpriteSkin>();
+        }
         Myrigidbody2d = GetComponent<Rigidbody2D>();
         MyHinge2d = GetComponent<HingeJoint2D>();
         Myhealth=GetComponent<Health>();
